@@ -21,6 +21,17 @@ namespace Normevio
         /// (open, claimed, enabled, receipt mode) lives in the driver and none is cached here.
         /// </summary>
         OPOSFiscalPrinterClass fp = new OPOSFiscalPrinterClass();
+
+        /// <summary>
+        /// Joins the driver's events to the handlers below, which raise them as POS for .NET events.
+        /// </summary>
+        public ClassOPOSBridge()
+        {
+            fp.DirectIOEvent += fp_DirectIOEvent;
+            fp.ErrorEvent += fp_ErrorEvent;
+            fp.OutputCompleteEvent += fp_OutputCompleteEvent;
+            fp.StatusUpdateEvent += fp_StatusUpdateEvent;
+        }
         
         /// <summary>
         /// Turns a driver result code into an exception. Success returns quietly; any other code
@@ -73,7 +84,7 @@ namespace Normevio
             var args = new DirectIOEventArgs(EventNumber, pData, pString);
             // The arguments are created before raising the event so their contents can be read
             // back after the subscribers have run.
-            DirectIOEvent(this, args);
+            DirectIOEvent?.Invoke(this, args);
             pData = args.Data;
             pString = args.Object != null ? args.Object.ToString() : "";
         }
@@ -82,7 +93,7 @@ namespace Normevio
         {
             // OutputID is forwarded unchanged, so callers can match it against the ID of the
             // asynchronous request they queued.
-            OutputCompleteEvent(this, new OutputCompleteEventArgs(OutputID));
+            OutputCompleteEvent?.Invoke(this, new OutputCompleteEventArgs(OutputID));
         }
 
         /// <summary>
@@ -94,14 +105,14 @@ namespace Normevio
             // Integers from the driver are cast straight to POS for .NET enums. This assumes both
             // sides use the same numeric values, which is why no lookup table is needed.
             var args = new DeviceErrorEventArgs((ErrorCode)ResultCode, ResultCodeExtended, (ErrorLocus)ErrorLocus, (ErrorResponse)pErrorResponse);
-            ErrorEvent(this, args);
+            ErrorEvent?.Invoke(this, args);
             pErrorResponse = (int)args.ErrorResponse;
         }
 
         void fp_StatusUpdateEvent(int Data)
         {
             // Status codes are forwarded as raw integers without translation.
-            StatusUpdateEvent(this, new StatusUpdateEventArgs(Data));
+            StatusUpdateEvent?.Invoke(this, new StatusUpdateEventArgs(Data));
         }
 
         #endregion

@@ -36,7 +36,7 @@ namespace OPOSbridge_Config
                             {
                                 // A class counts as wrapped only when a service object named "OPOS
                                 // Bridge" has that class as its Type.
-                                if ( so.Name == "OPOS Bridge" && so.Type == device_class )
+                                if ( so.Name == "OPOS Bridge" && string.Equals( so.Type, device_class, StringComparison.OrdinalIgnoreCase ) )
                                 {
                                     wrap = true;
                                     break;
@@ -48,7 +48,7 @@ namespace OPOSbridge_Config
                             ti.Tag = wrap;
                             // The class matching the button's design-time text starts checked and
                             // is loaded first.
-                            if ( device_class == device_classToolStripDropDownButton.Text )
+                            if ( string.Equals( device_class, device_classToolStripDropDownButton.Text, StringComparison.OrdinalIgnoreCase ) )
                             {
                                 // The button Tag remembers the checked item, so the next pick can
                                 // uncheck it.
@@ -117,7 +117,7 @@ namespace OPOSbridge_Config
             DeviceProperty.DevicePropertyCollection dpc = DeviceProperty.GetInstances();
             foreach ( PosDevice pd in PosDevice.GetInstances() )
             {
-                if ( pd.Type == device_class && pd.SoName == "OPOS Bridge" )
+                if ( string.Equals( pd.Type, device_class, StringComparison.OrdinalIgnoreCase ) && pd.SoName == "OPOS Bridge" )
                 {
                     bool set = false;
                     for ( int row = 0; row < grid.Rows.Count; row++ )
@@ -184,7 +184,7 @@ namespace OPOSbridge_Config
             ArrayList lda = new ArrayList();
             foreach ( LogicalDevice ld in ldc )
             {
-                if ( ld.SoName == "OPOS Bridge" && ld.Type == device_class )
+                if ( ld.SoName == "OPOS Bridge" && string.Equals( ld.Type, device_class, StringComparison.OrdinalIgnoreCase ) )
                 {
                     lda.Add( ld );
                 }
@@ -210,7 +210,7 @@ namespace OPOSbridge_Config
                 // check if device already exist
                 foreach ( PosDevice pd in pdc )
                 {
-                    if ( pd.SoName == "OPOS Bridge" && pd.Type == device_class && pd.Path0 == device_name )
+                    if ( pd.SoName == "OPOS Bridge" && string.Equals( pd.Type, device_class, StringComparison.OrdinalIgnoreCase ) && pd.Path0 == device_name )
                     {
                         device_exist = true;
                         break;
