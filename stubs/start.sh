@@ -1,5 +1,6 @@
 #!/usr/bin/env bash
-# Starts one program as a user would, with the stand-ins of stubs/ in place, under Mono and Xvfb:
+# Starts one program as a user would, with the stand-ins of stubs/ in place, under Mono (and Xvfb
+# when there is no display):
 #   stubs/start.sh fpserver [-systray]   FP Server (fp_exec.exe stand-in beside it)
 #   stubs/start.sh config                OPOS Bridge configuration
 #   stubs/start.sh example [device]      the bridge's example host (device: normeviofp)
@@ -17,7 +18,9 @@ if [ ! -d "$home/registry" ]; then
   sed -i "s|@HOME@|$home|" "$home"/registry/LocalMachine/software/posfor.net/values.xml "$home"/registry/LocalMachine/software/posfor.net/logging/values.xml
 fi
 export MONO_REGISTRY_PATH=${MONO_REGISTRY_PATH:-$home/registry} MONO_IOMAP=all
-dotnet build "$root/OPOS_Suite.slnx" -c Release -nologo -v q
+dotnet build "$root/OPOS_Suite.slnx" -c Release -nologo -v q -clp:NoSummary
+# With a display the window shows there, else on a virtual one.
+run() { if [ -n "${DISPLAY:-}" ]; then "$@"; else xvfb-run -a "$@"; fi; }
 prog=$1
 shift || true
 case "$prog" in
@@ -25,10 +28,10 @@ case "$prog" in
     cd "$root/001_FPServer/bin/Release/net48"
     cp "$root"/stubs/fp_exec/bin/Release/net48/fp_exec.exe "$root"/stubs/fp_exec/bin/Release/net48/fp_exec.ini .
     chmod +x fp_exec.exe
-    exec xvfb-run -a mono FP_Server.exe "$@" ;;
+    run mono FP_Server.exe "$@" ;;
   config)
     cd "$root/003_OPOSbridgeConfig/bin/Release/net48"
-    exec xvfb-run -a mono OPOSbridge_Config.exe "$@" ;;
+    run mono OPOSbridge_Config.exe "$@" ;;
   example)
     cd "$root/002_Normevio/example/bin/Release/net48"
     exec mono OPOSBridgeExample.exe "${@:-normeviofp}" ;;

@@ -10,11 +10,11 @@ using System.Collections.Generic;
 namespace Microsoft.PointOfService
 {
     public enum DeviceType { FiscalPrinter }
-    public enum ErrorCode { Success = 0, Closed = 101, NotClaimed = 103, Disabled = 105, Illegal = 106, NoExist = 109, Failure = 111, Extended = 114 }
-    public enum ErrorLocus { Output = 1 }
+    public enum ErrorCode { Success = 0, Closed = 101, NoExist = 109, Failure = 111, Extended = 114 }
+    public enum ErrorLocus { }
     public enum ErrorResponse { Retry = 11, Clear = 12 }
     public enum StatisticCategories { Manufacturer = 1, Upos = 2 }
-    public enum FiscalPrinterState { Monitor = 1, FiscalReceipt = 2, FiscalReceiptTotal = 3, FiscalReceiptEnding = 4 }
+    public enum FiscalPrinterState { Monitor = 1, FiscalReceiptEnding = 4 }
     public enum FiscalAdjustment { }
     public enum FiscalAdjustmentType { }
     public enum FiscalContractorId { }

@@ -749,7 +749,7 @@ namespace POS.Devices
                 return rc;
             switch (DataItem)
             {
-                case (int)OPOSFiscalPrinterConstants.FPTR_GD_CURRENT_TOTAL: Data = p.total.ToString(CultureInfo.InvariantCulture); break;
+                case (int)OPOSFiscalPrinterConstants.FPTR_GD_CURRENT_TOTAL: Data = money(p.total); break;
                 case (int)OPOSFiscalPrinterConstants.FPTR_GD_RECEIPT_NUMBER: Data = p.receipt_no.ToString(); break;
                 default: return fail(OPOS_Constants.OPOS_E_ILLEGAL);
             }
@@ -761,7 +761,7 @@ namespace POS.Devices
             int rc = ready();
             if (rc != 0)
                 return rc;
-            Data = p.daily_total.ToString(CultureInfo.InvariantCulture);
+            Data = money(p.daily_total);
             return ok();
         }
 
@@ -898,10 +898,10 @@ namespace POS.Devices
         /// </summary>
         public int DirectIO(int Command, ref int pData, ref string pString)
         {
-            int rc = ready();
-            if (rc != 0)
-                return rc;
-            int data = pData;
+            // Allowed once the device is open: FP Server reads the printer's settings before the claim.
+            if (State == (int)OPOS_Constants.OPOS_S_CLOSED)
+                return fail(OPOS_Constants.OPOS_E_CLOSED);
+            int rc = 0, data = pData;
             string text = pString ?? "";
             if (Command == 9)
                 rc = service(ref data, ref text);
