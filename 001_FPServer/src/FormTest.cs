@@ -8,12 +8,13 @@ namespace FP_Server {
     public partial class FormTest : Form {
         public FormTest() {
             InitializeComponent();
+            // Translated first: the list's entries are result names, not keys.
+            Program.TranslateForm(this);
             // Enum values come in numeric order, so OPOS_SUCCESS is the first entry.
             foreach (_opos_err code in Enum.GetValues(typeof(_opos_err))) {
                 comboBoxErr.Items.Add(new cb_list((int)code, code.ToString()));
             }
             comboBoxErr.SelectedIndex = 0;
-            Program.TranslateForm(this);
         }
 
         /// <summary>
