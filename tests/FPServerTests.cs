@@ -406,10 +406,10 @@ namespace Tests
         }
 
         [Fact]
-        public void Log_tab_shows_a_cell_in_full_on_Enter_and_clears()
+        public void Log_tab_shows_a_cell_in_full_on_Enter_clears_and_loads_the_log_file()
         {
             using (Server s = new Server())
-            using (Dialogs d = new Dialogs(f => DialogResult.OK))
+            using (Dialogs d = new Dialogs(f => f.Text == "Load log" ? Ui.Press(f, "Open") : DialogResult.OK))
             {
                 s.Drop("l", receipt);
                 DataGridView log = s.Get<DataGridView>("dgLog");
@@ -419,6 +419,9 @@ namespace Tests
                 Assert.Equal(Path.Combine(s.incoming, "l.xml"), d.Seen[0]);
                 s.Get<ToolStripMenuItem>("log_clearToolStripMenuItem").PerformClick();
                 Assert.Equal(0, log.Rows.Count);
+                // The open dialog starts on the log file of the settings.
+                s.Get<ToolStripMenuItem>("log_loadToolStripMenuItem").PerformClick();
+                Assert.Equal("l.xml", log["col_file", log.Rows.Count - 1].Value);
             }
         }
 

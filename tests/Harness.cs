@@ -81,6 +81,21 @@ namespace Tests
         }
 
         /// <summary>
+        /// Presses the dialog's button with that text.
+        /// </summary>
+        public static DialogResult Press(Form f, string text)
+        {
+            foreach (Button b in All(f).OfType<Button>().Where(b => b.Text.Replace("&", "") == text))
+                b.PerformClick();
+            return DialogResult.None;
+        }
+
+        static IEnumerable<Control> All(Control c)
+        {
+            return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+        }
+
+        /// <summary>
         /// The text a message box shows (Mono keeps it in msgbox_text), else the form's title.
         /// </summary>
         public static string TextOf(Form f)
@@ -92,7 +107,8 @@ namespace Tests
 
     /// <summary>
     /// Answers every modal dialog that opens, as a user would: the answer gets the dialog and
-    /// returns the button to press. What each dialog showed is kept in Seen.
+    /// returns the result to close it with, or None when it pressed a button itself. What each
+    /// dialog showed is kept in Seen.
     /// </summary>
     public sealed class Dialogs : IDisposable
     {
@@ -108,7 +124,9 @@ namespace Tests
                 {
                     answered.Add(f);
                     Seen.Add(Ui.TextOf(f));
-                    f.DialogResult = answer(f);
+                    DialogResult r = answer(f);
+                    if (r != DialogResult.None)
+                        f.DialogResult = r;
                 }
             };
             timer.Start();
