@@ -53,6 +53,16 @@ namespace ROOT.MICROSOFTPOINTOFSERVICE
             return doc.DocumentElement.SelectNodes("ServiceObject/Device").Cast<XmlElement>();
         }
 
+        /// <summary>
+        /// Each child of that name of every device, made with its device and service object.
+        /// </summary>
+        public static IEnumerable<T> children<T>(string name, Func<XmlElement, XmlElement, XmlElement, T> make)
+        {
+            foreach (XmlElement d in devices(load()))
+                foreach (XmlElement n in d.SelectNodes(name))
+                    yield return make(n, d, (XmlElement)d.ParentNode);
+        }
+
         public static XmlElement service_object(XmlDocument doc, string name, string type)
         {
             XmlElement so = service_objects(doc).FirstOrDefault(e => e.GetAttribute("Name") == name && same(e.GetAttribute("Type"), type));
@@ -195,14 +205,10 @@ namespace ROOT.MICROSOFTPOINTOFSERVICE
         public static LogicalDeviceCollection GetInstances()
         {
             LogicalDeviceCollection c = new LogicalDeviceCollection();
-            foreach (XmlElement d in _config.devices(_config.load()))
+            c.AddRange(_config.children("LogicalName", (n, d, so) => new LogicalDevice
             {
-                XmlElement so = (XmlElement)d.ParentNode;
-                c.AddRange(d.SelectNodes("LogicalName").Cast<XmlElement>().Select(n => new LogicalDevice
-                {
-                    Name = n.GetAttribute("Name"), Path0 = d.GetAttribute("HardwarePath"), SoName = so.GetAttribute("Name"), Type = so.GetAttribute("Type")
-                }));
-            }
+                Name = n.GetAttribute("Name"), Path0 = d.GetAttribute("HardwarePath"), SoName = so.GetAttribute("Name"), Type = so.GetAttribute("Type")
+            }));
             return c;
         }
     }
@@ -220,14 +226,10 @@ namespace ROOT.MICROSOFTPOINTOFSERVICE
         public static DevicePropertyCollection GetInstances()
         {
             DevicePropertyCollection c = new DevicePropertyCollection();
-            foreach (XmlElement d in _config.devices(_config.load()))
+            c.AddRange(_config.children("Property", (n, d, so) => new DeviceProperty
             {
-                XmlElement so = (XmlElement)d.ParentNode;
-                c.AddRange(d.SelectNodes("Property").Cast<XmlElement>().Select(n => new DeviceProperty
-                {
-                    Name = n.GetAttribute("Name"), Value = n.GetAttribute("Value"), Path0 = d.GetAttribute("HardwarePath"), SoName = so.GetAttribute("Name"), Type = so.GetAttribute("Type")
-                }));
-            }
+                Name = n.GetAttribute("Name"), Value = n.GetAttribute("Value"), Path0 = d.GetAttribute("HardwarePath"), SoName = so.GetAttribute("Name"), Type = so.GetAttribute("Type")
+            }));
             return c;
         }
     }
