@@ -181,7 +181,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Scanning_refuses_a_missing_folder_a_folder_of_two_devices_and_no_folder()
+        public void Scanning_refuses_a_missing_folder_a_folder_of_two_devices_and_no_folder_and_F7_F8_start_and_stop()
         {
             using (Server s = new Server(started: false))
             using (Dialogs d = new Dialogs(f => DialogResult.OK))
@@ -199,6 +199,12 @@ namespace Tests
                 Assert.Equal(new[] { "Folder does not exist: /no/such/folder", "The folder is given to two devices: " + s.incoming, "No incoming folder is enabled." }, d.Seen);
                 Assert.False(s.Scanning);
                 Assert.Equal("tabPageSettings", s.Get<TabControl>("tabMain").SelectedTab.Name);
+
+                rows.Rows.Add(true, "normeviofp", s.incoming);
+                Press(s.form, Keys.F7);
+                Assert.True(s.Scanning);
+                Press(s.form, Keys.F8);
+                Assert.False(s.Scanning);
             }
         }
 
