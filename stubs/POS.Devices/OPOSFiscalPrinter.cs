@@ -413,8 +413,16 @@ namespace POS.Devices
                 p.receipt_type = FiscalReceiptType;
                 p.total = p.paid = p.last_item = 0;
                 p.voided = false;
-                return string.Format("--- FISCAL RECEIPT ({0}) ---", (OPOSFiscalPrinterConstants)FiscalReceiptType);
+                return string.Format("--- FISCAL RECEIPT ({0}) ---", name(FiscalReceiptType, "FPTR_RT_SALES", "FPTR_RT_CASH_IN", "FPTR_RT_CASH_OUT", "FPTR_RT_SIMPLE_INVOICE", "FPTR_RT_REFUND"));
             });
+        }
+
+        /// <summary>
+        /// The first of the candidate names that has this value: the constants' groups share numbers.
+        /// </summary>
+        private static string name(int value, params string[] candidates)
+        {
+            return candidates.FirstOrDefault(c => (int)Enum.Parse(typeof(OPOSFiscalPrinterConstants), c) == value) ?? value.ToString();
         }
 
         /// <summary>
@@ -499,7 +507,7 @@ namespace POS.Devices
             return print(RECEIPT, () =>
             {
                 p.total += sign * sum;
-                return string.Format("{0} {1} {2}", description, (OPOSFiscalPrinterConstants)type, money(sign * sum));
+                return string.Format("{0} {1} {2}", description, name(type, "FPTR_AT_AMOUNT_DISCOUNT", "FPTR_AT_AMOUNT_SURCHARGE", "FPTR_AT_PERCENTAGE_DISCOUNT", "FPTR_AT_PERCENTAGE_SURCHARGE"), money(sign * sum));
             });
         }
 
@@ -727,7 +735,7 @@ namespace POS.Devices
 
         public int PrintReport(int ReportType, string StartNum, string EndNum)
         {
-            return print(MONITOR, () => string.Format("REPORT {0} {1} - {2}", (OPOSFiscalPrinterConstants)ReportType, StartNum, EndNum));
+            return print(MONITOR, () => string.Format("REPORT {0} {1} - {2}", name(ReportType, "FPTR_RT_ORDINAL", "FPTR_RT_DATE"), StartNum, EndNum));
         }
 
         public int PrintPeriodicTotalsReport(string Date1, string Date2)
