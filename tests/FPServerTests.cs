@@ -222,6 +222,12 @@ namespace Tests
                 Assert.Contains("\tReceipt\t" + Path.Combine(s.incoming, "r1.xml") + "\tnormeviofp", File.ReadAllText(s.log));
                 DataGridView log = s.Get<DataGridView>("dgLog");
                 Assert.Equal("r1.xml", log["col_file", log.Rows.Count - 1].Value);
+
+                // A printed file that cannot be archived stops scanning, so it is not printed again.
+                Directory.Delete(s.success, true);
+                File.WriteAllText(Path.Combine(s.incoming, "r2.xml"), receipt);
+                Assert.True(Ui.Until(() => !s.Scanning));
+                Assert.True(File.Exists(Path.Combine(s.incoming, "r2.xml")));
             }
         }
 
@@ -304,6 +310,12 @@ namespace Tests
                 Assert.StartsWith("Bad command file: Data at the root level is invalid.", (string)log["col_operation", log.Rows.Count - 4].Value);
                 Assert.Equal("Bad command file: No items in receipt.", log["col_operation", log.Rows.Count - 1].Value);
                 Assert.True(s.Scanning);
+
+                // Without the error archive the file stays, and scanning stops so it is not read again.
+                Directory.Delete(s.error, true);
+                File.WriteAllText(Path.Combine(s.incoming, "bad.xml"), "not xml");
+                Assert.True(Ui.Until(() => !s.Scanning));
+                Assert.True(File.Exists(Path.Combine(s.incoming, "bad.xml")));
             }
         }
 
@@ -371,6 +383,7 @@ namespace Tests
             foreach (string f in new[] { "fp_exec.exe", "fp_exec.ini" })
                 File.Copy(f, Path.Combine(host, f), true);
             Process.Start("chmod", "+x fp_exec.exe " + Path.Combine(host, "fp_exec.exe")).WaitForExit();
+            string fp_exec_log = FP_Server.Program.fp_exec_log;
             try
             {
                 using (Server s = new Server())
@@ -382,6 +395,16 @@ namespace Tests
                     Assert.True(File.Exists(Path.Combine(s.success, "x.xml")));
                     DataGridView log = s.Get<DataGridView>("dgLog");
                     Assert.Equal("Receipt", log["col_operation", log.Rows.Count - 1].Value);
+
+                    // fp_exec logs beside itself to a relative log, which FP Server does not see:
+                    // the print still counts as done.
+                    FP_Server.Program.fp_exec_log = "fp_exec_elsewhere.log";
+                    using (Dialogs d = new Dialogs(f => DialogResult.Cancel))
+                    {
+                        Server.Ok(s.Drop("z", receipt));
+                        Assert.Empty(d.Seen);
+                    }
+                    Assert.True(File.Exists(Path.Combine(s.success, "z.xml")));
                 }
                 using (Server s = new Server("nosuch"))
                 using (Dialogs d = new Dialogs(f => DialogResult.Cancel))
@@ -396,6 +419,8 @@ namespace Tests
             finally
             {
                 FP_Server.Program.use_opos = true;
+                FP_Server.Program.fp_exec_log = fp_exec_log;
+                File.Delete(Path.Combine(host, "fp_exec_elsewhere.log"));
                 File.Delete(Path.Combine(host, "fp_exec.exe"));
                 File.Delete(Path.Combine(host, "fp_exec.ini"));
             }

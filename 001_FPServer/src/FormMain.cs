@@ -1165,12 +1165,12 @@ namespace FP_Server {
 
         /// <summary>
         /// Returns the log text appended after the given offset, split on tabs and line breaks. The
-        /// first four fields are time, operation, file and device. It returns null when the log has
-        /// not grown.
+        /// first four fields are time, operation, file and device. It returns null when the log is
+        /// missing or has not grown.
         /// </summary>
         private string[] get_log_line(string fp_exec_log, long prev_log) {
             string[] fl = null;
-            if (new FileInfo(fp_exec_log).Length > prev_log) {
+            if (File.Exists(fp_exec_log) && new FileInfo(fp_exec_log).Length > prev_log) {
                 using (FileStream fs = new FileStream(fp_exec_log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
                     fs.Seek(prev_log, SeekOrigin.Begin);
                     byte[] b = new byte[fs.Length - prev_log];
@@ -1227,9 +1227,7 @@ namespace FP_Server {
                                         exe = false;
                                         exec_cmd(fs, file, def_device);
                                     }
-                                    else {
-
-                                        Process pc = new Process();
+                                    else using (Process pc = new Process()) {
                                         exe = true;
                                         // With the external executable, failures count as device
                                         // failures by default. Only the exit codes listed below
@@ -1286,8 +1284,12 @@ namespace FP_Server {
                                             throw new Exception(stderr);
                                         }
 
+                                        // A run that logged no full line still printed, so it is not
+                                        // turned into a device failure.
                                         string[] fl = get_log_line(fp_exec_log, prev_log);
-                                        add_log(fl[1], fl[2], fl[3], false, fl[0]);
+                                        if (fl != null && fl.Length > 3) {
+                                            add_log(fl[1], fl[2], fl[3], false, fl[0]);
+                                        }
 
                                         Application.DoEvents();
                                     }
@@ -1340,8 +1342,16 @@ namespace FP_Server {
                                     fs.Close();
                                     // A file error always sends the file to the error folder, or
                                     // deletes it if that folder is not set, so the same bad
-                                    // command is not picked up again on every timer tick.
-                                    bak_cmd_file(file, false);
+                                    // command is not picked up again on every timer tick. If that
+                                    // fails, the failure is logged and scanning stops for the same
+                                    // reason.
+                                    try {
+                                        bak_cmd_file(file, false);
+                                    }
+                                    catch (Exception ex_bak) {
+                                        add_log(Program.ErrorText("err_file", ex_bak.Message), file, "", true);
+                                        stop_scan();
+                                    }
                                 }
                                 else {
                                     restore_window();
@@ -1371,13 +1381,15 @@ namespace FP_Server {
                             }
                         } while (true);
                         // The file is archived only after a break out of the loop. A failure to
-                        // move it is logged but does not undo the print.
+                        // move it is logged but does not undo the print; scanning stops so the
+                        // command is not printed again on the next timer tick.
                         try {
                             fs.Close();
                             bak_cmd_file(file, true);
                         }
                         catch (Exception ex) {
                             add_log(Program.ErrorText("err_file", ex.Message), file, "", true);
+                            stop_scan();
                         }
                     }
                 }
@@ -1671,16 +1683,16 @@ namespace FP_Server {
             _doc.Load(_text);
 
             XmlNode root = _doc.SelectSingleNode("/NormevioFpServer");
+            hashOut.Clear();
+            resData.Clear();
+            resObj.Clear();
+            resID.Clear();
             // A file without the root element or without a Command attribute gets a failure
             // result. create_res_file then throws, so the return is a fallback.
             if (root == null || _atr(root, "Command").Length == 0) {
                 create_res_file(file, Program.msg("err_bad_xml", Program.lang, "Invalid command file."));
                 return;
             }
-            hashOut.Clear();
-            resData.Clear();
-            resObj.Clear();
-            resID.Clear();
 
             // When the country is "XX", the device is opened first, because prepare_device reads
             // the country from it. The department and VAT mapping below depends on
