@@ -127,6 +127,8 @@ namespace Tests
                 grid["col_note", bg].Value = "Bulgaria";
                 Check(grid, "col_default", bg);
                 Assert.Equal(false, grid["col_default", fp].Value);
+                // A click on the header text (row -1, as the Windows grid reports it) changes no row.
+                Ui.Call(form, "grid_CellContentClick", grid, new DataGridViewCellEventArgs(grid.Columns["col_default"].Index, -1));
                 grid["col_note", fp].Value = "";
                 Find<Button>(form, "buttonSave").PerformClick();
                 Assert.True(form.IsDisposed);

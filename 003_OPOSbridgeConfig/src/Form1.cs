@@ -344,8 +344,11 @@ namespace OPOSbridge_Config
                 {
                     load_grid( e.ClickedItem.Text, (bool)e.ClickedItem.Tag );
                 }
-                catch ( Exception )
+                catch ( Exception ex )
                 {
+                    // A half-loaded grid must not be saved under the new class.
+                    buttonSave.Enabled = false;
+                    Err( ex );
                 }
             }
         }
@@ -376,7 +379,8 @@ namespace OPOSbridge_Config
 
         private void grid_CellContentClick( object sender, DataGridViewCellEventArgs e )
         {
-            if ( e.ColumnIndex >= 0 )
+            // A click on the header text comes with row -1.
+            if ( e.ColumnIndex >= 0 && e.RowIndex >= 0 )
             {
                 if ( grid.Columns[e.ColumnIndex].Name == col_default.Name || grid.Columns[e.ColumnIndex].Name == col_enabled.Name )
                 {
