@@ -11,7 +11,7 @@ namespace Normevio
     /// The name "OPOS Bridge" is the name POS for .NET uses to find this service object for the
     /// FiscalPrinter device type. Version 1.12 is the UPOS level declared.
     /// </summary>
-    [ServiceObject(DeviceType.FiscalPrinter, "OPOS Bridge", "Normevio Fiscal Printer (OPOS wrapper)", 1, 12)]
+    [ServiceObject(DeviceType.FiscalPrinter, OPOSBridgeConst.so_name, "Normevio Fiscal Printer (OPOS wrapper)", 1, 12)]
     public class ClassOPOSBridge: FiscalPrinter
     {
         #region privat
@@ -1042,11 +1042,10 @@ namespace Normevio
             {
                 // Only a comma followed by one space is tightened. A space after a semicolon, or
                 // two spaces after a comma, stays part of the next name.
-                var dspl = fp.PredefinedPaymentLines.Replace(", ", ",");
                 // Both commas and semicolons count as separators, and empty entries are removed.
                 // For example, "Cash, Card;;Check" gives Cash, Card and Check. An empty driver
                 // string gives an empty array.
-                return dspl.Split(new char[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
+                return fp.PredefinedPaymentLines.Replace(", ", ",").Split(new char[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
             }
         }
         /// <summary> 
@@ -1735,7 +1734,7 @@ namespace Normevio
             // With no DevicePath configured, the driver is opened under the fixed name
             // "opos_bridge". Any nonempty path is passed on unchanged.
             string dp = base.DevicePath;
-            if (dp.Length == 0) dp = "opos_bridge";
+            if (dp.Length == 0) dp = OPOSBridgeConst.default_device_name;
             // The method name "Open" is what makes _e add the driver's OpenResult to the error
             // text.
             _e(fp.Open(dp), "Open");
@@ -1908,7 +1907,7 @@ namespace Normevio
         {
             // The driver's own description is kept and prefixed, so tools can see both that this
             // is the bridge and which driver lies behind it.
-            get { return string.Format("POSfor.Net Bridge to: {0}", fp.ServiceObjectDescription); }
+            get { return string.Format(OPOSBridgeConst.so_description_fmt, fp.ServiceObjectDescription); }
         }
         /// <summary> 
         /// The current state of the ControlObject.
