@@ -24,7 +24,7 @@ namespace OPOSbridge_Config
                 // load device classes
                 ServiceObject.ServiceObjectCollection soc = ServiceObject.GetInstances();
                 bool wrapper = false;
-                using ( RegistryKey rk = Registry.LocalMachine.OpenSubKey( "SOFTWARE\\OLEforRetail\\ServiceOPOS", false ) )
+                using ( RegistryKey rk = Registry.LocalMachine.OpenSubKey( Program.OPOS_ROOTKEY, false ) )
                 {
                     if ( rk != null )
                     {
@@ -67,10 +67,10 @@ namespace OPOSbridge_Config
             // logging
             try
             {
-                object o = Program.ReadRegistry( @"LSOFTWARE\POSfor.NET\Logging", "Location" );
+                object o = Program.ReadRegistry( Program.POS4NET_LOG, "Location" );
                 if ( o != null )
                 {
-                    object n = Program.ReadRegistry( @"LSOFTWARE\POSfor.NET\Logging", "Name" );
+                    object n = Program.ReadRegistry( Program.POS4NET_LOG, "Name" );
                     string log_folder = Environment.ExpandEnvironmentVariables( o.ToString() );
                     // The file name pattern is the configured Name with a trailing wildcard,
                     // searched in the top folder only.
@@ -98,7 +98,7 @@ namespace OPOSbridge_Config
             grid.Rows.Clear();
             // Cells are editable only when an "OPOS Bridge" service object exists for this class.
             grid.ReadOnly = !wrapper;
-            using ( RegistryKey rk = Registry.LocalMachine.OpenSubKey( "SOFTWARE\\OLEforRetail\\ServiceOPOS\\" + device_class, false ) )
+            using ( RegistryKey rk = Registry.LocalMachine.OpenSubKey( Program.OPOS_ROOTKEY + "\\" + device_class, false ) )
             {
                 if ( rk != null )
                 {
@@ -155,15 +155,15 @@ namespace OPOSbridge_Config
             string aliases = "";
             grid[col_enabled.Name, r].Value = pd.Enabled;
             grid[col_default.Name, r].Value = pd.Default;
-            foreach ( LogicalDevice ld3 in ldc )
+            foreach ( LogicalDevice ld in ldc )
             {
-                if ( ld3.Type == pd.Type && ld3.SoName == pd.SoName && ld3.Path0 == pd.Path0 )
+                if ( ld.Type == pd.Type && ld.SoName == pd.SoName && ld.Path0 == pd.Path0 )
                 {
                     if ( aliases.Length > 0 )
                     {
                         aliases += ", ";
                     }
-                    aliases += ld3.Name;
+                    aliases += ld.Name;
                 }
             }
             grid[col_logical_name.Name, r].Value = aliases;
@@ -446,7 +446,7 @@ namespace OPOSbridge_Config
             bool va = false;
             try
             {
-                object o = Program.ReadRegistry( @"LSOFTWARE\POSfor.NET\Logging", "Enabled" );
+                object o = Program.ReadRegistry( Program.POS4NET_LOG, "Enabled" );
                 // The Enabled value is read as an int, so any nonzero DWORD counts as on.
                 if ( o != null && (int)o != 0 )
                 {
@@ -457,7 +457,7 @@ namespace OPOSbridge_Config
                 if ( revert )
                 {
                     va = !va;
-                    Program.WriteRegistry( @"LSOFTWARE\POSfor.NET\Logging", "Enabled", va ? 1 : 0, RegistryValueKind.DWord );
+                    Program.WriteRegistry( Program.POS4NET_LOG, "Enabled", va ? 1 : 0, RegistryValueKind.DWord );
                 }
                 // AutoCheck is off, so the checkbox only ever shows what was read from or written
                 // to the registry.
