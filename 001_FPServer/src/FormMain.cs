@@ -92,7 +92,7 @@ namespace FP_Server {
             tabPageSettings.UseVisualStyleBackColor = false;
 
             foreach (string path in Program.paths) {
-                _ = dgPaths.Rows[dgPaths.Rows.Add()];
+                dgPaths.Rows.Add();
             }
 
             DataGridViewComboBoxColumn cb = dgIncoming.Columns[col_device_list.Name] as DataGridViewComboBoxColumn;
@@ -119,7 +119,7 @@ namespace FP_Server {
                     }
                 }
                 else {
-                    device_names.Add(new cb_list("NormevioFP", "NormevioFP"));
+                    device_names.Add(new cb_list(Program.default_device_name, Program.default_device_name));
                 }
             }
             catch { }
@@ -258,10 +258,9 @@ namespace FP_Server {
             catch { }
 
             try {
-                // The first character is removed before the path is opened under LocalMachine.
                 // Both subkeys and values under the key count as device names, with blanks and
                 // duplicates skipped.
-                string branch = "LSOFTWARE\\OLEforRetail\\ServiceOPOS\\FiscalPrinter".Substring(1);
+                string branch = "SOFTWARE\\OLEforRetail\\ServiceOPOS\\FiscalPrinter";
                 using (RegistryKey fp_names = Registry.LocalMachine.OpenSubKey(branch)) {
                     if (fp_names != null) {
                         string[] subkeys = fp_names.GetSubKeyNames();
@@ -762,7 +761,7 @@ namespace FP_Server {
                     text = dgLog[col, row].Value.ToString();
                 }
                 // The text is split after "): " and before "[Last", the separators that
-                // opus_err_text and create_res_file produce.
+                // opos_err_text and create_res_file produce.
                 text = text.Replace("): ", "):\r\n\r\n").Replace(". [Last", ".\r\n\r\n[Last");
                 if (text.Length > 0) {
                     MessageBox.Show(text, dgLog.Columns[col].HeaderText, MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -866,16 +865,16 @@ namespace FP_Server {
             }
 
             string
-                archei = dgPaths[col_path.Name, 1].FormattedValue.ToString(),
-                cherei = dgPaths[col_path.Name, 2].FormattedValue.ToString();
+                success_path = dgPaths[col_path.Name, 1].FormattedValue.ToString(),
+                error_path = dgPaths[col_path.Name, 2].FormattedValue.ToString();
 
-            if (archei.Length + cherei.Length > 0) {
+            if (success_path.Length + error_path.Length > 0) {
                 paths.Add(null);
-                if (archei.Length > 0) {
-                    paths.Add(archei);
+                if (success_path.Length > 0) {
+                    paths.Add(success_path);
                 }
-                if (cherei.Length > 0) {
-                    paths.Add(cherei);
+                if (error_path.Length > 0) {
+                    paths.Add(error_path);
                 }
             }
 
@@ -1251,7 +1250,7 @@ namespace FP_Server {
                                         // looks for.
                                         if (def_device == Program.test_mode || def_device == Program.msg(Program.test_mode)) {
                                             exe = false;
-                                            throw new Exception(Program.test_mode, new Exception("") { });
+                                            throw new Exception(Program.test_mode, new Exception(""));
                                         }
 
                                         try {
@@ -1449,11 +1448,11 @@ namespace FP_Server {
             }
 
             string r_fn = fn_opos.Length > 0 ? string.Format(" ({0})", fn_opos) : "";
-            return string.Format("{0}{1}{3}{2}", (object)err_opos, r_fn, txt, txt.Length > 0 ? ": " : "");
+            return string.Format("{0}{1}{3}{2}", err_opos, r_fn, txt, txt.Length > 0 ? ": " : "");
         }
 
         private static void create_res_file(string file, string err_text) {
-            create_res_file(file, 0x6f, "OPOS_E_FAILURE", err_text);
+            create_res_file(file, (int)OPOS_Constants.OPOS_E_FAILURE, "OPOS_E_FAILURE", err_text);
         }
 
         private static void create_res_file(string file) {
@@ -1541,16 +1540,16 @@ namespace FP_Server {
             catch (Exception ex) {
                 err_text = string.Format("Cannot create result file: {0}", ex.Message);
                 if (err_code == 0) {
-                    err_code = 111;
+                    err_code = (int)OPOS_Constants.OPOS_E_FAILURE;
                 }
             }
             // The last code is kept as the process exit code.
             Program.exit_code = err_code;
             if (err_code != 0) {
-                // Code 101 clears error_in_file. process_cmd_file then treats the failure as a
+                // OPOS_E_CLOSED clears error_in_file. process_cmd_file then treats the failure as a
                 // device problem and offers Retry, instead of moving the command file to the error
                 // folder.
-                if (err_code == 101) {
+                if (err_code == (int)OPOS_Constants.OPOS_E_CLOSED) {
                     error_in_file = false;
                 }
                 throw new Exception(err_text);
@@ -1675,7 +1674,7 @@ namespace FP_Server {
         /// </summary>
         public static void exec_cmd(Stream _text, string file, string def_device) {
             int
-                _height = 0;
+                _opt_args = 0;
 
             XmlDocument _doc = new XmlDocument();
             _doc.XmlResolver = null;
@@ -2117,7 +2116,7 @@ namespace FP_Server {
 
                             // The printer's own running total is the reference for the payments,
                             // not a sum of the lines in the file.
-                            do { } while (_err(fp.GetData((int)OPOSFiscalPrinterConstants.FPTR_GD_CURRENT_TOTAL, ref _height, ref _tmp), "GetData(FPTR_GD_CURRENT_TOTAL)", fp, file));
+                            do { } while (_err(fp.GetData((int)OPOSFiscalPrinterConstants.FPTR_GD_CURRENT_TOTAL, ref _opt_args, ref _tmp), "GetData(FPTR_GD_CURRENT_TOTAL)", fp, file));
                             Decimal.TryParse(_tmp, NumberStyles.Any, CultureInfo.InvariantCulture, out _total);
 
                             string[] _pmnt_names = fp.PredefinedPaymentLines.Replace(", ", ",").Split(new char[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
@@ -2150,13 +2149,13 @@ namespace FP_Server {
                             // If the payments did not close the receipt, it is closed with type
                             // "0". Outside BG a refund is closed with amount 0.
                             if (fp.PrinterState != (int)OPOSFiscalPrinterConstants.FPTR_PS_FISCAL_RECEIPT_ENDING) {
-                                decimal reminder = _total - _paid;
+                                decimal remainder = _total - _paid;
 
                                 if(rt == (int)OPOSFiscalPrinterConstants.FPTR_RT_REFUND && Program.country != "BG") {
-                                    reminder = 0;
+                                    remainder = 0;
                                 }
 
-                                do { } while (_err(fp.PrintRecTotal(0, reminder, "0"), "PrintRecTotal", fp, file));
+                                do { } while (_err(fp.PrintRecTotal(0, remainder, "0"), "PrintRecTotal", fp, file));
                             }
 
                             _total = Decimal.Round(_total, 2);
@@ -2187,11 +2186,11 @@ namespace FP_Server {
                             // Wait time for a deferred print: 1 s per line plus 10 s, and never
                             // less than 30 s. Example: 5 lines give 15000, raised to 30000. 40
                             // lines give "050000". Without deferred printing the wait is 15000.
-                            int _timout = li.Length * 1000 + 10000;
-                            if(_timout < 30000) {
-                                _timout = 30000;
+                            int _timeout = li.Length * 1000 + 10000;
+                            if(_timeout < 30000) {
+                                _timeout = 30000;
                             }
-                            direct_io_service(DIO_CMD_WAIT_BUSY, Program.deferred_print ? _timout.ToString("000000") : "15000", file);
+                            direct_io_service(DIO_CMD_WAIT_BUSY, Program.deferred_print ? _timeout.ToString("000000") : "15000", file);
                         }
 
                         if (_casho || !Program.allow_direct_io) {
@@ -2611,14 +2610,14 @@ namespace FP_Server {
         /// DirectIO with the command and data in and out. On a retry the original values are
         /// restored, because the failed call may have overwritten both through the ref parameters.
         /// </summary>
-        public static void direct_io(int flags, ref int cmd, ref string data, string file) {
+        public static void direct_io(int function, ref int cmd, ref string data, string file) {
             int _cmd = cmd;
             string _data = data;
 
             int rc;
 
             while (true) {
-                rc = Program.opos_fp.DirectIO(flags, ref cmd, ref data);
+                rc = Program.opos_fp.DirectIO(function, ref cmd, ref data);
                 // An E_FAILURE that comes with a text means the printer reported its own message.
                 // That message becomes the result (translated for Bosnian), and create_res_file
                 // throws, so there is no retry.
